@@ -55,6 +55,8 @@ public class GlobalVars : MonoBehaviour {
 		// Both promo lists are rebuilt empty on each Awake, dropping any promos held before.
 		Promo = new List<SwitchyPromo>();
 		OOLPromo = new List<SwitchyPromo>();
+		// The saved version is read before the promo fetch compares it with the server's.
+		PromoVersion = PlayerPrefs.GetInt("PromoVersion", 0);
 	}
 
 	[System.NonSerialized]

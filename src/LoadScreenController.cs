@@ -53,7 +53,7 @@ public class LoadScreenController : MonoBehaviour
     void Update()
     {
         // Update polls the shared loading state every frame. A branch repeats each frame until the
-        // state changes, so StartLoading calls GetAdminData again until that happens.
+        // state changes, so AppStart calls GetAdminData again until that happens.
         if (GlobalVars.Instance.IsLoading == GlobalVars.LoadingState.ServerError || GlobalVars.Instance.IsLoading == GlobalVars.LoadingState.LoadingTimeOut)
         {
             Debug.Log("Amazontrack GotoErrorCheck");
@@ -65,7 +65,7 @@ public class LoadScreenController : MonoBehaviour
             Debug.Log("Amazontrack CheckVersion");
             CheckVersion();
         }
-        else if (GlobalVars.Instance.IsLoading == GlobalVars.LoadingState.StartLoading)
+        else if (GlobalVars.Instance.IsLoading == GlobalVars.LoadingState.AppStart)
         {
             serverController.GetAdminData();
         }
