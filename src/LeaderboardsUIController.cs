@@ -41,8 +41,6 @@ public class LeaderboardsUIController : MonoBehaviour
             ListOfItems = new List<GameObject>();
             listInitialized = true;
         }
-
-        leaderboardsShowing = false;
     }
     private void Update()
     {

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -41,7 +42,7 @@ namespace Start
                         while (watch.Elapsed.TotalSeconds < double.Parse(w[1], CultureInfo.InvariantCulture) && !Engine.QuitRequested) Frame();
                         break;
                     case "click": Click(w[1]); break;
-                    case "type": Component<InputField>(w[1]).text = string.Join(" ", w.Skip(2)); break;
+                    case "type": Component<InputField>(w[1]).text = Regex.Match(line, @"^\s*type\s+\S+ ?(.*)$").Groups[1].Value; break;
                     case "key": Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); Frame(); Frame(); break;
                     case "call": Call(w[1], w[2], w[3], w.Skip(4).ToArray()); break;
                     case "show": Show(w.Length > 1 ? w[1] : null); break;
