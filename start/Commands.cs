@@ -1,5 +1,6 @@
 // Typed commands of the start program; tests drive the game through the same commands.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -90,6 +91,11 @@ namespace Start
             if (m.ReturnType != typeof(void)) output.WriteLine(method + " = " + result);
         }
 
+        static IEnumerable<string> Texts(GameObject go)
+        {
+            return go.GetComponents<Text>().Select(t => t.text).Concat(go.transform.Cast<Transform>().SelectMany(c => Texts(c.gameObject)));
+        }
+
         void Show(string name)
         {
             if (name == null)
@@ -100,8 +106,8 @@ namespace Start
             }
             GameObject go = Named(name);
             string line = name + (go.activeInHierarchy ? " shown" : " hidden");
-            Text text = go.GetComponentInChildren<Text>();
-            if (text != null) line += ", text \"" + text.text + "\"";
+            string texts = string.Join(" | ", Texts(go));
+            if (texts != string.Empty) line += ", text \"" + texts + "\"";
             InputField field = go.GetComponent<InputField>();
             if (field != null) line += ", text \"" + field.text + "\"";
             Slider slider = go.GetComponent<Slider>();
