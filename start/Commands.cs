@@ -93,7 +93,7 @@ namespace Start
 
         static IEnumerable<string> Texts(GameObject go)
         {
-            return go.GetComponents<Text>().Select(t => t.text).Concat(go.transform.Cast<Transform>().SelectMany(c => Texts(c.gameObject)));
+            return go.GetComponents<Text>().Select(t => t.text).Where(t => t != string.Empty).Concat(go.transform.Cast<Transform>().SelectMany(c => Texts(c.gameObject)));
         }
 
         void Show(string name)

@@ -15,8 +15,9 @@ public static class ServerProgram
         WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
         builder.Logging.ClearProviders();
         WebApplication app = builder.Build();
-        string content = Path.GetFullPath(app.Configuration["content"] ?? Path.Combine(AppContext.BaseDirectory, "content"));
-        string seed = app.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "tournaments.json");
+        // Relative paths are looked up beside the server, where content/ and the seeds are copied.
+        string content = Path.Combine(AppContext.BaseDirectory, app.Configuration["content"] ?? "content");
+        string seed = Path.Combine(AppContext.BaseDirectory, app.Configuration["seed"] ?? "tournaments.json");
         app.UseStaticFiles(new StaticFileOptions { FileProvider = new PhysicalFileProvider(content), RequestPath = "/content" });
         Tournaments.Map(app, new Tournaments(File.ReadAllText(seed)));
         return app;
