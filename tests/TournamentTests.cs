@@ -41,6 +41,22 @@ public class TournamentTests
     }
 
     [Fact]
+    public void AFailedRegistrationSavesNoNameAndReturnsFocus()
+    {
+        using (World w = new World().Boot(fireTV: true).ToMenu())
+        {
+            World.Vars.ServerError = false;
+            World.Get<TournamentsItemController>("TournamentsItem").GameOnButtonCheck();
+            w.Run("click GameOnButton");
+            w.Until(() => w.Log.ToString().Contains("GameOn players/register "));
+            w.Run("frames 2");
+            Assert.Equal(string.Empty, PlayerPrefs.GetString("PlayerName"));
+            Assert.Equal(string.Empty, PlayerPrefs.GetString("GameOnPlayerId"));
+            Assert.Equal("PlayButton", World.Selected);
+        }
+    }
+
+    [Fact]
     public void Job11_EnterNameRegistersATypedNameOnly()
     {
         using (World w = new World().Serve().Boot().ToMenu())
