@@ -376,7 +376,6 @@ namespace UnityEngine
     {
         internal int frames;
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : Math.Min(0.9f, frames / (float)Engine.AsyncLoadFrames); } }
     }
 }
 

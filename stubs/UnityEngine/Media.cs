@@ -18,14 +18,10 @@ namespace UnityEngine
         byte[] body = new byte[0];
         string failure;
 
-        public string url { get; private set; }
-
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             task = Task.Run(() => Fetch(url, postData, headers));
         }
 
@@ -124,11 +120,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect };
+            return new Sprite { texture = texture };
         }
     }
 
@@ -191,7 +186,6 @@ namespace UnityEngine
         public Material material
         {
             get { return instance ?? (sharedMaterial = instance = new Material(sharedMaterial ?? new Material())); }
-            set { sharedMaterial = instance = value; }
         }
     }
 

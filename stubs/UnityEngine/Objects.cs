@@ -93,7 +93,6 @@ namespace UnityEngine
             get { return isEnabled; }
             set { if (isEnabled != value) { isEnabled = value; Engine.EnabledChanged(this); } }
         }
-        public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -101,7 +100,6 @@ namespace UnityEngine
         internal bool awoken, on, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { Engine.coroutines.RemoveAll(c => c.owner == this); }
     }
 
     public class Transform : Component, IEnumerable

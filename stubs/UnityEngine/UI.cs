@@ -45,14 +45,14 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
-    public class Graphic : UIBehaviour { public Color color = Color.white; }
+    public class Graphic : UIBehaviour { }
     public class Text : Graphic { public string text = ""; }
     public class Image : Graphic { public Sprite sprite; }
     public class ScrollRect : UIBehaviour { }
 
     public struct Navigation
     {
-        public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
+        public Selectable selectOnDown, selectOnLeft;
     }
 
     public class Selectable : UIBehaviour
