@@ -125,7 +125,7 @@ namespace Start
             player.AddComponent<MeshCollider>();
             player.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "PlayerMaterial" };
             Add<GameManager>("GameManager", null).playerController = player;
-            GameObject camera = Obj("Main Camera", null);
+            GameObject camera = Obj("MainCamera", null);
             camera.AddComponent<Camera>();
             camera.AddComponent<BenderCamera>();
 

@@ -207,7 +207,7 @@ public class MenuTests
     {
         using (World w = new World().Boot().ToMenu())
         {
-            Camera camera = Engine.Find("Main Camera").GetComponent<Camera>();
+            Camera camera = Engine.Find("MainCamera").GetComponent<Camera>();
             Matrix4x4 normal = Matrix4x4.Perspective(60, 16f / 9f, 0.3f, 1000f);
             Assert.Equal(normal, camera.projectionMatrix);
             Engine.Send(camera.GetComponent<BenderCamera>(), "OnPreCull");
