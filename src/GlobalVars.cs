@@ -765,7 +765,7 @@ public class GlobalVars : MonoBehaviour {
 			FreeLivesClaimed = 1;
 			string nextDay = LastDay.ToString("G");
 			PlayerPrefs.SetString("LastDay", nextDay);
-			PlayerPrefs.SetInt("Lives", Lives);
+			PlayerPrefs.SetInt("lives", Lives);
 			PlayerPrefs.SetInt("FreeLivesClaimed", FreeLivesClaimed);
 			PlayerPrefs.Save();
 			return true;

@@ -62,8 +62,10 @@ public class MenuTests
             v.LastDay = DateTime.Today.AddDays(-1);
             Assert.True(v.CanGetFreeLives());
             Assert.Equal(2, v.Lives);
-            v.Lives = 0;
-            Assert.False(v.CanGetFreeLives());
+            w.Boot().ToMenu();
+            Assert.Equal(2, World.Vars.Lives);
+            World.Vars.Lives = 0;
+            Assert.False(World.Vars.CanGetFreeLives());
         }
     }
 
