@@ -76,7 +76,7 @@ namespace Start
         {
             Button button = Component<Button>(name);
             if (!button.gameObject.activeInHierarchy || !button.interactable) output.WriteLine(name + " is not shown");
-            else button.onClick.Invoke();
+            else try { button.onClick.Invoke(); } catch (Exception e) { UnityEngine.Debug.LogException(e); }
         }
 
         void Call(string name, string component, string method, string[] args)
@@ -87,7 +87,9 @@ namespace Start
                 .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
             if (m == null) throw new ArgumentException(component + " has no public " + method + " taking " + args.Length + " arguments");
             object[] values = m.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-            object result = m.Invoke(m.IsStatic ? null : target, values);
+            object result;
+            try { result = m.Invoke(m.IsStatic ? null : target, values); }
+            catch (TargetInvocationException e) { UnityEngine.Debug.LogException(e.InnerException); return; }
             if (m.ReturnType != typeof(void)) output.WriteLine(method + " = " + result);
         }
 

@@ -118,7 +118,7 @@ public class LoadingTests
         using (World w = new World().Serve().Boot().ToMenu())
         {
             w.Until(() => World.Vars.OOLPromo.Count == 1 && World.Vars.OOLPromo[0].PromoIsLoaded);
-            w.Run("click OpenPromoPanel", "click OpenIntroPromoPanel", "click OpenOOLPromoPanel");
+            w.Run("click OpenPromoPanel", "click PromoPanelClose", "click OpenIntroPromoPanel", "click IntroPromoPanelClose", "click OpenOOLPromoPanel");
             RectTransform promo = (RectTransform)Engine.Find("PromoPanelBuy").transform;
             Assert.Equal(new Vector2(440, 160), promo.sizeDelta);
             Assert.Equal(new Vector2(30, -310), promo.anchoredPosition);

@@ -79,9 +79,10 @@ public class TournamentTests
         End = System.DateTime.UtcNow.AddSeconds(8);
         using (World w = Joined(Sprint))
         {
-            w.Run("click OpenTournamentDetailsPanel", "click PlayTournament");
+            w.Run("click OpenLeaderboardsPanel", "click LeaderboardsPanelClose", "click OpenTournamentDetailsPanel", "click PlayTournament");
             Assert.Equal("Cup", World.Text("Prize0"));
-            Assert.Matches(@"^\d\d/\d\d/\d\d \d\d:\d\d [AP]M PST$", World.Text("EndDate"));
+            long dateEnd = long.Parse(SimpleJSON.JSON.Parse(GameOnController.Instance.TournamentList)["tournaments"][0]["dateEnd"]);
+            Assert.Equal(System.DateTimeOffset.FromUnixTimeMilliseconds(dateEnd).UtcDateTime.AddHours(-7).ToString("MM/dd/yy hh:mm tt") + " PST", World.Text("EndDate"));
             w.Until(() => w.Log.ToString().Contains("GameOn matches/match-sprint/enter ok"));
             Assert.False(World.Vars.DestroyTournamentList);
             WaitForTheEnd(w);
