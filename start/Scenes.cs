@@ -51,11 +51,11 @@ namespace Start
         static Text Label(Button button) { return button.gameObject.GetComponentInChildren<Text>(); }
 
         /// <summary>An inactive panel, a main-menu button that opens it in place of the menu and a Close button that brings the menu back.</summary>
-        static GameObject Panel(string name, GameObject canvas, GameObject menu, out Button close, params UnityAction[] onClose)
+        static GameObject Panel(string name, GameObject canvas, GameObject menu, out Button close)
         {
             GameObject panel = Obj(name, canvas, false);
             Btn("Open" + name, menu, () => panel.SetActive(true), () => menu.SetActive(false));
-            close = Btn(name + "Close", panel, onClose.Concat(new UnityAction[] { () => panel.SetActive(false), () => menu.SetActive(true) }).ToArray());
+            close = Btn(name + "Close", panel, () => panel.SetActive(false), () => menu.SetActive(true));
             return panel;
         }
 
