@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using WellaZo;
 
 /// <summary>
-/// Keeps a fixed pool of music sources, made once per instance and carried across scene loads.
+/// Keeps a fixed pool of music sources, made once and carried across scene loads.
 /// </summary>
 public class AudioManager : MonoBehaviour
 {        
@@ -16,6 +16,12 @@ public class AudioManager : MonoBehaviour
     public static AudioManager Instance { get { return _instance; } }
     void Awake()
     {
+        // A copy made by loading the scene again destroys itself, so only the kept manager plays.
+        if (_instance != null && _instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         MusicSources = new List<AudioSource>();
         for (int i = 0; i < NumMusicSources; i++)
         {

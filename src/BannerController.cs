@@ -10,6 +10,7 @@ public class BannerController : MonoBehaviour
     public GameObject BannerObj;
 
     private bool Initialized = false;
+    private int dealsSkipped = 0;
     void Awake()
     {
         _instance = this;
@@ -80,12 +81,15 @@ public class BannerController : MonoBehaviour
                 }
 
                 // Once the game is unlocked, "deal" banners are skipped by rotating again. The
-                // sprite below then uses the index that call settled on.
+                // sprite below then uses the index that call settled on. After one full turn of
+                // skips the deal banner stays, so a rotation of deals only still ends.
                 if (GlobalVars.Instance.BannerCrossList[GlobalVars.Instance.thisCrossAd].action ==
-                    "deal" && GlobalVars.Instance.gameUnlocked == 1)
+                    "deal" && GlobalVars.Instance.gameUnlocked == 1 && dealsSkipped < GlobalVars.Instance.BannersCrossToShow)
                 {
+                    dealsSkipped++;
                     rotateAd();
                 }
+                dealsSkipped = 0;
 
                 MainBanner.sprite = GlobalVars.Instance.serverCrossImages[GlobalVars.Instance.thisCrossAd].sprite;
             }

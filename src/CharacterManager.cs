@@ -114,6 +114,8 @@ public class CharacterManager : MonoBehaviour
 
         // When nothing has been saved yet, this is 0, the first car.
         int selectedCharacter = CurrentCharacterIndex;
+        // Select and Unlock act on the saved car shown below until another icon is clicked.
+        selectedCharacterIdx = selectedCharacter;
 
 
 

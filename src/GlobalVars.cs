@@ -42,12 +42,19 @@ public class GlobalVars : MonoBehaviour {
 			FIRETV = true;
 		}
 
+		// A copy made by loading the scene again destroys itself and leaves Instance with the kept
+		// one, as ServerController's copies do.
+		if (created)
+		{
+			Destroy(this.gameObject);
+			return;
+		}
+
 		// Set before anything reads Instance; SwitchyPromo's constructor writes through
 		// GlobalVars.Instance, so promos must not be built before this Awake has run.
 		_instance = this;
 		
-		// The static flag makes only the first instance persistent across scene loads, but every
-		// Awake still takes over _instance.
+		// The static flag makes only the first instance persistent across scene loads.
 		if (!created) {
 			DontDestroyOnLoad(this.gameObject);
 			created = true;
@@ -364,7 +371,7 @@ public class GlobalVars : MonoBehaviour {
 			string nextDay = LastDay.ToString("G");
 
 			PlayerPrefs.SetString("LastDay", nextDay);
-			PlayerPrefs.SetInt("Lives", Lives);
+			PlayerPrefs.SetInt("lives", Lives);
 
 			SaveData();
 		}

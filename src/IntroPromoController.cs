@@ -5,6 +5,8 @@ public class IntroPromoController : MonoBehaviour {
 	public Button PromoButton;
 	public Text PromoButtonText;
 	public Image PromoImage;
+	// The sprite made on the last enable, destroyed when the next one replaces it.
+	private Sprite promoSprite;
 
 	void Awake()
 	{				
@@ -27,7 +29,11 @@ public class IntroPromoController : MonoBehaviour {
 		// Without an image the sprite is left unchanged; otherwise it covers the whole texture
 		// with a bottom-left pivot.
 		if(GlobalVars.Instance.Promo[0].PromoImage != null) {
-			PromoImage.sprite = Sprite.Create(GlobalVars.Instance.Promo[0].PromoImage, new Rect(0.0f, 0.0f, GlobalVars.Instance.Promo[0].PromoImage.width, GlobalVars.Instance.Promo[0].PromoImage.height), new Vector2(0,0));
+			if (promoSprite != null)
+			{
+				Destroy(promoSprite);
+			}
+			PromoImage.sprite = promoSprite = Sprite.Create(GlobalVars.Instance.Promo[0].PromoImage, new Rect(0.0f, 0.0f, GlobalVars.Instance.Promo[0].PromoImage.width, GlobalVars.Instance.Promo[0].PromoImage.height), new Vector2(0,0));
 		}
 	}	
 }

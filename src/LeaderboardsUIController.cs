@@ -149,9 +149,10 @@ public class LeaderboardsUIController : MonoBehaviour
         DynamicBox.GetComponent<LeaderboardsItemController>().SetPrefabData(myRank, myName, myScore);
 
         PrefabSize = DynamicBox.GetComponent<RectTransform>().sizeDelta.y;
-        // Content height covers TotalDisplayed rows, not the real row count. With a 50-unit row
-        // and padding 4 the height is 7 × 54 = 378, and the row's y is 50 + 378 = 428.
-        ScrollViewContent.GetComponent<RectTransform>().sizeDelta = new Vector2(ScrollViewContent.GetComponent<RectTransform>().sizeDelta.x, (TotalDisplayed * (PrefabSize + padding)));
-        DynamicBox.GetComponent<RectTransform>().localPosition = new Vector3(0, (PrefabSize + (TotalDisplayed * (PrefabSize + padding))), 0);
+        // Content height covers the rows added so far, and each row sits one row lower than the
+        // one before. With a 50-unit row and padding 4 the third row makes the height 3 × 54 = 162
+        // and sits at y = -2 × 54 = -108.
+        ScrollViewContent.GetComponent<RectTransform>().sizeDelta = new Vector2(ScrollViewContent.GetComponent<RectTransform>().sizeDelta.x, (ListOfItems.Count * (PrefabSize + padding)));
+        DynamicBox.GetComponent<RectTransform>().localPosition = new Vector3(0, -((ListOfItems.Count - 1) * (PrefabSize + padding)), 0);
     }
 }

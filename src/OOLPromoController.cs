@@ -7,6 +7,8 @@ public class OOLPromoController : MonoBehaviour
     public Button PromoButton;
     public Text PromoButtonText;
     public Image PromoImage;
+    // The sprite made on the last enable, destroyed when the next one replaces it.
+    private Sprite promoSprite;
 
     void Awake()
     {   
@@ -32,7 +34,11 @@ public class OOLPromoController : MonoBehaviour
         {
             // The sprite spans the whole texture with its pivot at the bottom-left. With no image,
             // the previous sprite stays.
-            PromoImage.sprite = Sprite.Create(GlobalVars.Instance.OOLPromo[GlobalVars.Instance.OOLPromoIndex].PromoImage, new Rect(0.0f, 0.0f, GlobalVars.Instance.OOLPromo[GlobalVars.Instance.OOLPromoIndex].PromoImage.width, GlobalVars.Instance.OOLPromo[GlobalVars.Instance.OOLPromoIndex].PromoImage.height), new Vector2(0.0f, 0.0f));
+            if (promoSprite != null)
+            {
+                Destroy(promoSprite);
+            }
+            PromoImage.sprite = promoSprite = Sprite.Create(GlobalVars.Instance.OOLPromo[GlobalVars.Instance.OOLPromoIndex].PromoImage, new Rect(0.0f, 0.0f, GlobalVars.Instance.OOLPromo[GlobalVars.Instance.OOLPromoIndex].PromoImage.width, GlobalVars.Instance.OOLPromo[GlobalVars.Instance.OOLPromoIndex].PromoImage.height), new Vector2(0.0f, 0.0f));
         }
     }
 }

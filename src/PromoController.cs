@@ -7,6 +7,8 @@ public class PromoController : MonoBehaviour
     public Button PromoButton;
     public Text PromoButtonText;
     public Image PromoImage;
+    // The sprite made on the last enable, destroyed when the next one replaces it.
+    private Sprite promoSprite;
     private void Awake()
     {
     }
@@ -28,7 +30,11 @@ public class PromoController : MonoBehaviour
         // 256x128, becomes a new sprite pivoted bottom-left.
         if (GlobalVars.Instance.Promo[GlobalVars.Instance.PromoIndex].PromoImage != null)
         {
-            PromoImage.sprite = Sprite.Create(GlobalVars.Instance.Promo[GlobalVars.Instance.PromoIndex].PromoImage,
+            if (promoSprite != null)
+            {
+                Destroy(promoSprite);
+            }
+            PromoImage.sprite = promoSprite = Sprite.Create(GlobalVars.Instance.Promo[GlobalVars.Instance.PromoIndex].PromoImage,
             new Rect(0, 0, GlobalVars.Instance.Promo[GlobalVars.Instance.PromoIndex].PromoImage.width,
             GlobalVars.Instance.Promo[GlobalVars.Instance.PromoIndex].PromoImage.height), new Vector2(0, 0));
         }

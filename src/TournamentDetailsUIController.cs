@@ -47,7 +47,11 @@ public class TournamentDetailsUIController : MonoBehaviour
     }
     public void GetMatchesCallback(bool success, string error)
     {
-        Crypto.GameOnController.Instance.EnterMatch(GlobalVars.Instance.CurrentMatchID, EnterMatchesCallback);
+        // A failed fetch leaves CurrentMatchID unconfirmed, so no match is entered.
+        if (success)
+        {
+            Crypto.GameOnController.Instance.EnterMatch(GlobalVars.Instance.CurrentMatchID, EnterMatchesCallback);
+        }
     }
     public void EnterMatchesCallback(bool success, string json)
     {

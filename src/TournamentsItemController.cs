@@ -169,7 +169,7 @@ public class TournamentsItemController : MonoBehaviour
             // "Playerab12". Substring throws if UserGUID has fewer than four characters.
             string playerName = "Player" + GlobalVars.Instance.UserGUID.Substring(0, 4);
             // Stored before the request so RegisterCallback can save it once registration
-            // succeeds.
+            // succeeds, or clear it again when registration fails.
             GlobalVars.Instance.PlayerName = playerName;
             GameOnController.Instance.RegisterPlayer(playerName, RegisterCallback);
         }
@@ -196,6 +196,7 @@ public class TournamentsItemController : MonoBehaviour
         }
         else
         {
+            GlobalVars.Instance.PlayerName = string.Empty;
             ButtonSelectorController.Instance.SelectMainButton();
         }
     }

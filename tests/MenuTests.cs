@@ -29,6 +29,10 @@ public class MenuTests
             Assert.Equal(1, World.Vars.Lives);
             Assert.Equal(guid, World.Vars.UserGUID);
             Assert.Equal(2, PlayerPrefs.GetInt("savedFirstRun"));
+            GlobalVars kept = World.Vars;
+            Engine.LoadScene(Start.Scenes.Loading);
+            Assert.Same(kept, World.Vars);
+            Assert.Equal(1, World.Vars.Lives);
         }
     }
 
@@ -84,6 +88,9 @@ public class MenuTests
             banner.rotateAd();
             Assert.Equal(2, v.thisCrossAd);
             Assert.Same(v.serverCrossImages[2].sprite, banner.MainBanner.sprite);
+            foreach (var cross in v.BannerCrossList) cross.action = "deal";
+            banner.rotateAd();
+            Assert.Equal(0, v.thisCrossAd);
             v.showCarAd = true;
             banner.rotateAd();
             Assert.Equal(0, v.thisCrossAd);
@@ -147,6 +154,11 @@ public class MenuTests
             Assert.Equal("CarMesh1", player.GetComponent<MeshFilter>().sharedMesh.name);
             Assert.Equal("CarMesh1", player.GetComponent<MeshCollider>().sharedMesh.name);
             Assert.Equal("CarMaterial1", player.GetComponent<MeshRenderer>().sharedMaterial.name);
+
+            w.Boot().ToMenu();
+            w.Run("click OpenCarShopPanel", "frames 2", "click SelectCar");
+            Assert.Equal(1, PlayerPrefs.GetInt(CharacterManager.CURRENT_CHARACTER_KEY));
+            Assert.Equal("CarMesh1", GameManager.Instance.playerController.GetComponent<MeshFilter>().sharedMesh.name);
         }
     }
 
@@ -163,6 +175,8 @@ public class MenuTests
             Assert.False(audio.GetMusicSource(1).isPlaying);
             audio.PlayMusic(7, true);
             Assert.True(audio.IsMusicPlaying(0));
+            Engine.LoadScene(Start.Scenes.Menu);
+            Assert.Same(audio, AudioManager.Instance);
             World.Vars.soundsOn = false;
             audio.PlayMusic(1, true);
             Assert.True(audio.IsMusicPlaying(0));

@@ -52,6 +52,7 @@ public class TournamentTests
             w.Run("frames 2");
             Assert.Equal(string.Empty, PlayerPrefs.GetString("PlayerName"));
             Assert.Equal(string.Empty, PlayerPrefs.GetString("GameOnPlayerId"));
+            Assert.Equal(string.Empty, World.Vars.PlayerName);
             Assert.Equal("PlayButton", World.Selected);
         }
     }
@@ -85,6 +86,13 @@ public class TournamentTests
             Assert.Equal(System.DateTimeOffset.FromUnixTimeMilliseconds(dateEnd).UtcDateTime.AddHours(-7).ToString("MM/dd/yy hh:mm tt") + " PST", World.Text("EndDate"));
             w.Until(() => w.Log.ToString().Contains("GameOn matches/match-sprint/enter ok"));
             Assert.False(World.Vars.DestroyTournamentList);
+            FieldInfo session = typeof(GameOnController).GetField("sessionId", BindingFlags.NonPublic | BindingFlags.Instance);
+            session.SetValue(GameOnController.Instance, "expired");
+            w.Run("click PlayTournament");
+            w.Until(() => w.Log.ToString().Contains("GameOn matches 401"));
+            w.Run("frames 2");
+            Assert.False(World.Vars.DestroyTournamentList);
+            session.SetValue(GameOnController.Instance, string.Empty);
             WaitForTheEnd(w);
             w.Run("click PlayTournament");
             w.Until(() => World.Vars.DestroyTournamentList && World.Vars.PrizeClaimID == "match-sprint");
@@ -100,6 +108,8 @@ public class TournamentTests
             w.Run("click OpenLeaderboardsPanel");
             Transform rows = Engine.Find("LeaderboardsContent").transform;
             Assert.Equal(3, rows.childCount);
+            Assert.Equal(new[] { 0f, -50f, -100f }, new[] { rows.GetChild(0).localPosition.y, rows.GetChild(1).localPosition.y, rows.GetChild(2).localPosition.y });
+            Assert.Equal(150f, ((RectTransform)rows).sizeDelta.y);
             Assert.Equal("YOU", World.Get<LeaderboardsItemController>("LeaderboardPlayerRow(Clone)").NameText.text);
             Assert.Equal("Ace", rows.GetChild(0).GetComponent<LeaderboardsItemController>().NameText.text);
             Assert.Equal("3", World.Text("MyRank"));

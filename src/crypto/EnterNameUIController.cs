@@ -220,6 +220,10 @@ public class EnterNameUIController : MonoBehaviour {
 			// auth, then the tournament list.
 			Crypto.GameOnController.Instance.AuthPlayer(AuthCallback);
         }
+		else
+		{
+			GlobalVars.Instance.PlayerName = string.Empty;
+		}
 	}
 
     void AuthCallback(bool success, string error)
