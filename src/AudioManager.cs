@@ -17,7 +17,7 @@ public class AudioManager : MonoBehaviour
     void Awake()
     {
         // A copy made by loading the scene again destroys itself, so only the kept manager plays.
-        if (_instance != null && _instance != this)
+        if (_instance != null)
         {
             Destroy(gameObject);
             return;
