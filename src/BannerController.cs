@@ -37,9 +37,7 @@ public class BannerController : MonoBehaviour
     /// </summary>
     public string OpenURL(int ad)
     {
-        string adURL = string.Empty;
-
-        adURL = GlobalVars.Instance.BannerCrossList[ad].bannerURL;
+        string adURL = GlobalVars.Instance.BannerCrossList[ad].bannerURL;
 
         Application.OpenURL(adURL);
 

@@ -122,7 +122,7 @@ public class CharacterManager : MonoBehaviour
         // adding cars icon in scroll view and then binding click events for car selection
         for (int i = 0; i < characters_2d.Length; i++)
         {
-            GameObject carIcon = (GameObject)Instantiate(characters_2d[i]);
+            GameObject carIcon = Instantiate(characters_2d[i]);
             // worldPositionStays false keeps the prefab's local layout inside the scroll content
             // instead of preserving its world position.
             carIcon.transform.SetParent(m_content.transform, false);
@@ -294,9 +294,6 @@ public class CharacterManager : MonoBehaviour
 
                 // playing unlock success sound
                 WellaZo.SoundManager.Instance.PlaySound(WellaZo.SoundManager.Instance.unlock, false, true, 1f);
-
-                string name = preference.characterName;
-                int price = preference.price;
             }
         }
     }

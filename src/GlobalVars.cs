@@ -382,7 +382,7 @@ public class GlobalVars : MonoBehaviour {
 	/// </summary>
 	public bool FreeLivesDayCheck()
 	{
-		return (LastDay.DayOfYear < System.DateTime.Today.DayOfYear || LastDay.Year < System.DateTime.Today.Year);;
+		return (LastDay.DayOfYear < System.DateTime.Today.DayOfYear || LastDay.Year < System.DateTime.Today.Year);
 	}
 
 	/// <summary>
@@ -1170,8 +1170,7 @@ public class GlobalVars : MonoBehaviour {
 		/// </summary>
 		public SwitchyPromo()
 		{
-			int Val = PlayerPrefs.GetInt("PromoClaimed", 0);
-			promoClaimed = (Val == 1) ? true : false;
+			promoClaimed = PlayerPrefs.GetInt("PromoClaimed", 0) == 1;
 
 			GlobalVars.Instance.PromoVersion = PlayerPrefs.GetInt("PromoVersion", 0);
 		}
@@ -1182,7 +1181,7 @@ public class GlobalVars : MonoBehaviour {
 			// Persists at once with Save, so the claimed state survives a crash.
 			set
 			{
-				int val = (value == true) ? 1 : 0;
+				int val = value ? 1 : 0;
 				PlayerPrefs.SetInt("PromoClaimed", val);
 				PlayerPrefs.Save();
 				promoClaimed = value;
@@ -1254,9 +1253,7 @@ public class GlobalVars : MonoBehaviour {
 		/// </summary>
 		public IEnumerator GetBannerImageFromServerAndSave(int index)
 		{
-			WWW www = null;
-
-			www = new WWW(ImageURL);
+			WWW www = new WWW(ImageURL);
 
 			yield return www;
 			if (string.IsNullOrEmpty(www.error))
@@ -1265,7 +1262,6 @@ public class GlobalVars : MonoBehaviour {
 			}
 
 			www.Dispose();
-			www = null;
 		}
 	}
 

@@ -76,7 +76,7 @@ public class LeaderboardsUIController : MonoBehaviour
             for (int i = 0; i < MyJsonNode["leaderboard"].Count; i++)
             {
                 rank = MyJsonNode["leaderboard"][i]["rank"].AsInt;
-                username = (string)MyJsonNode["leaderboard"][i]["playerName"];
+                username = MyJsonNode["leaderboard"][i]["playerName"];
                 score = MyJsonNode["leaderboard"][i]["score"].AsInt;
                 bool iscurrentplayer = MyJsonNode["leaderboard"][i]["isCurrentPlayer"].AsBool;
 

@@ -970,8 +970,8 @@ public class ServerController : MonoBehaviour
 		GlobalVars.Instance.NotificationsDay3 = N["NotificationsDay3"].AsInt;
 		GlobalVars.Instance.ThanksToPromoFlag = N["ThanksToPromoFlag"].AsInt;
 		// Only exactly 1 turns the flag on. Any other number, or a missing key (0), leaves it off.
-		GlobalVars.Instance.CrossOutTries = N["CrossOutTries"].AsInt == 1 ? true : false;
-		GlobalVars.Instance.CrossOutPremium = N["CrossOutPremium"].AsInt == 1 ? true : false;
+		GlobalVars.Instance.CrossOutTries = N["CrossOutTries"].AsInt == 1;
+		GlobalVars.Instance.CrossOutPremium = N["CrossOutPremium"].AsInt == 1;
 		GlobalVars.Instance.ServerSpeedDisplayPlus = N["ServerSpeedDisplayPlus"].AsFloat;
 		GlobalVars.Instance.UnlockCoins = N["UnlockCoins"].AsInt;
         GlobalVars.Instance.AdLives = N["AdLives"].AsInt;
@@ -1114,7 +1114,6 @@ public class ServerController : MonoBehaviour
         GlobalVars.Instance.bannersLoaded++;
         GlobalVars.Instance.curDownIdx++;
         www.Dispose();
-        www = null;
     }
 
     public IEnumerator LoadCrossImageData(int adNum, string url)
@@ -1135,7 +1134,6 @@ public class ServerController : MonoBehaviour
             Debug.Log("Banner Load Null " + url);
         }
         www.Dispose();
-        www = null;
         // Cross images advance curDownIdx only. bannersLoaded counts the main banners alone.
         GlobalVars.Instance.curDownIdx++;
     }
@@ -1188,11 +1186,7 @@ public class ServerController : MonoBehaviour
                     using (StreamWriter writer = new StreamWriter(f))
                     {
                         writer.Write(www.text);
-                        writer.Close();
-                        writer.Dispose();
                     }
-                    f.Close();
-                    f.Dispose();
                 }
             }
             else if (www.error == null)
