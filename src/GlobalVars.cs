@@ -309,9 +309,9 @@ public class GlobalVars : MonoBehaviour {
 
 		if (freeLivesNextDay == 0)
 		{
-			// DateTime ticks are 100 ns, so dividing by 10,000,000 gives whole seconds.
+			// Dividing the 100 ns DateTime ticks by TicksPerSecond gives whole seconds.
 			long curtime = dt.Ticks - today.Ticks;
-			curtime = curtime / 10000000;
+			curtime = curtime / TimeSpan.TicksPerSecond;
 
 			int origlives = Lives;
 
@@ -393,7 +393,7 @@ public class GlobalVars : MonoBehaviour {
 	{
 		// Seconds are multiplied up to ticks in long arithmetic, so large counts do not overflow
 		// int.
-		System.TimeSpan t = new System.TimeSpan((long)secsLeft * 10000000);
+		System.TimeSpan t = new System.TimeSpan(secsLeft * TimeSpan.TicksPerSecond);
 		string val = t.ToString();
 
 		int decimalspot = val.IndexOf('.');
@@ -417,7 +417,7 @@ public class GlobalVars : MonoBehaviour {
 
 		DateTime dt = System.DateTime.Now;
 		long curtime = dt.Ticks - today.Ticks;
-		curtime = curtime / 10000000;
+		curtime = curtime / TimeSpan.TicksPerSecond;
 
 		if (curtime < livestime)
 		{
@@ -874,7 +874,7 @@ public class GlobalVars : MonoBehaviour {
 		long livestime = tournamentDurationInMinutes * 60;
 		var dt = System.DateTime.Now;
 		long curtime = dt.Ticks - LastLogin.Ticks;
-		curtime = curtime / 10000000;
+		curtime = curtime / TimeSpan.TicksPerSecond;
 		if (curtime < livestime)
 		{
 			val = (int)(livestime - curtime);
