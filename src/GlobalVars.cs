@@ -624,8 +624,8 @@ public class GlobalVars : MonoBehaviour {
 
 		// When the stored LivesVersion is below the current one, lives are reset to StartingLives
 		// and saved. An absent key defaults to the current version, so no reset happens.
-		int thislives = PlayerPrefs.GetInt("LivesVersion", LivesVersion);
-		if (thislives < LivesVersion)
+		int savedLivesVersion = PlayerPrefs.GetInt("LivesVersion", LivesVersion);
+		if (savedLivesVersion < LivesVersion)
         {
 			Lives = StartingLives;
 			SaveData();
@@ -633,10 +633,10 @@ public class GlobalVars : MonoBehaviour {
 
 		// The "none" sentinel keeps the in-memory default (today) when nothing was stored. Stored
 		// values were written with the "G" format and are parsed with the current culture.
-		string lowerday = PlayerPrefs.GetString("LastDay", "none");
-		if (lowerday != "none")
+		string lastday = PlayerPrefs.GetString("LastDay", "none");
+		if (lastday != "none")
 		{
-			LastDay = System.Convert.ToDateTime(lowerday);
+			LastDay = System.Convert.ToDateTime(lastday);
 		}
 
 		string lastlogin = PlayerPrefs.GetString("LastLogin", "none");
