@@ -187,7 +187,7 @@ namespace Start
             Btn("ViewLeaderboards", details, detailsUI.OnViewLeaderboardsClicked, () => boards.SetActive(true));
 
             GameObject enterName = Panel("EnterNamePanel", canvas, menu, out close);
-            crypto.EnterNameUIController nameUI = enterName.AddComponent<crypto.EnterNameUIController>();
+            Crypto.EnterNameUIController nameUI = enterName.AddComponent<Crypto.EnterNameUIController>();
             nameUI.NameField = Add<InputField>("NameField", enterName);
             nameUI.OKbutton = Btn("NameOK", enterName, nameUI.OKPressed);
 

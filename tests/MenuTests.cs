@@ -262,7 +262,7 @@ public class MenuTests
         generator.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
         AsymmetricCipherKeyPair game = generator.GenerateKeyPair();
         string gamePublic = Convert.ToBase64String(SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(game.Public).GetDerEncoded());
-        crypto.EnterNameUIController names = new GameObject("Names").AddComponent<crypto.EnterNameUIController>();
+        Crypto.EnterNameUIController names = new GameObject("Names").AddComponent<Crypto.EnterNameUIController>();
 
         names.RSAHelper(gamePublic);
         string clientPublic = Encoding.UTF8.GetString(Rsa(Convert.FromBase64String(names.EncryptClientPublicKey()), game.Private));

@@ -15,7 +15,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-namespace crypto{
+namespace Crypto{
 
 public class EnterNameUIController : MonoBehaviour {
 
