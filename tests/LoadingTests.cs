@@ -8,7 +8,7 @@ using Xunit;
 public class LoadingTests
 {
     [Fact]
-    public void Job1_BootFillsTheBarAndLoadsTheLoadingScene()
+    public void BootFillsTheBarAndLoadsTheLoadingScene()
     {
         using (World w = new World().Boot())
         {
@@ -28,7 +28,7 @@ public class LoadingTests
     }
 
     [Fact]
-    public void Job2_LoadingFromTheServerFillsGlobalVarsAndReusesTheSavedPromo()
+    public void LoadingFromTheServerFillsGlobalVarsAndReusesTheSavedPromo()
     {
         string content = World.Content("promo7.txt", "Coin Deal", "Coin Deal");
         using (World w = new World().Serve(content: content).Boot())
@@ -59,7 +59,7 @@ public class LoadingTests
     }
 
     [Fact]
-    public void Job3_WithTheServerUnreachableTheBuiltInDataIsUsedAndTheMenuLoads()
+    public void WithTheServerUnreachableTheBuiltInDataIsUsedAndTheMenuLoads()
     {
         using (World w = new World().Boot().ToMenu())
         {
@@ -75,7 +75,7 @@ public class LoadingTests
     }
 
     [Fact]
-    public void Job4_ANewerVersionOpensTheVersionMenuAndMaintenanceStopsLoading()
+    public void ANewerVersionOpensTheVersionMenuAndMaintenanceStopsLoading()
     {
         string forced = World.Content("release/switchyadmin.txt", "1110030", "1110032");
         using (World w = new World().Serve(content: forced, port: 5081).Boot(fireTV: true))
@@ -97,7 +97,7 @@ public class LoadingTests
     }
 
     [Fact]
-    public void Job5_TheErrorMenuStopsLoadingAndItsButtonQuits()
+    public void TheErrorMenuStopsLoadingAndItsButtonQuits()
     {
         using (World w = new World().Boot(fireTV: true))
         {
@@ -113,7 +113,7 @@ public class LoadingTests
     }
 
     [Fact]
-    public void Job9_PromoPanelsAreLaidOutFromTheLoadedPromo()
+    public void PromoPanelsAreLaidOutFromTheLoadedPromo()
     {
         using (World w = new World().Serve().Boot().ToMenu())
         {

@@ -15,7 +15,7 @@ using Xunit;
 public class MenuTests
 {
     [Fact]
-    public void Job6_LivesStartAreSpentAndSurviveARestart()
+    public void LivesStartAreSpentAndSurviveARestart()
     {
         using (World w = new World().Serve().Boot().ToMenu())
         {
@@ -74,7 +74,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job7_CrossBannerRotatesSkipsDealsPinsCarAdAndHidesOnError()
+    public void CrossBannerRotatesSkipsDealsPinsCarAdAndHidesOnError()
     {
         using (World w = new World().Serve().Boot().ToMenu())
         {
@@ -105,7 +105,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job8_MoreGamesShowsOneButtonPerBannerAndOpensItsLink()
+    public void MoreGamesShowsOneButtonPerBannerAndOpensItsLink()
     {
         using (World w = new World().Serve().Boot().ToMenu())
         {
@@ -119,7 +119,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job17_CarShopSelectsUnlocksAndPutsTheCarOnThePlayer()
+    public void CarShopSelectsUnlocksAndPutsTheCarOnThePlayer()
     {
         using (World w = new World().Serve().Boot().ToMenu())
         {
@@ -163,7 +163,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job18_MusicPlaysOneClipOnSourceZero()
+    public void MusicPlaysOneClipOnSourceZero()
     {
         using (World w = new World().Boot().ToMenu())
         {
@@ -185,7 +185,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job19_FireTvFocusFollowsTheSelectCalls()
+    public void FireTvFocusFollowsTheSelectCalls()
     {
         using (World w = new World().Boot(fireTV: true).ToMenu())
         {
@@ -219,7 +219,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job20_TheCameraCullsTallerAndRendersNormally()
+    public void TheCameraCullsTallerAndRendersNormally()
     {
         using (World w = new World().Boot().ToMenu())
         {
@@ -235,7 +235,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job21_TimeAndUrlHelpers()
+    public void TimeAndUrlHelpers()
     {
         using (World w = new World().Boot())
         {
@@ -256,7 +256,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job22_KeyExchangeEncryptsForTheGameKey()
+    public void KeyExchangeEncryptsForTheGameKey()
     {
         RsaKeyPairGenerator generator = new RsaKeyPairGenerator();
         generator.Init(new KeyGenerationParameters(new SecureRandom(), 1024));

@@ -24,7 +24,7 @@ public class TournamentTests
     static System.DateTime End;
 
     [Fact]
-    public void Job10_ANewPlayerIsRegisteredAndEntersTheCurrentTournament()
+    public void ANewPlayerIsRegisteredAndEntersTheCurrentTournament()
     {
         using (World w = Joined())
         {
@@ -58,7 +58,7 @@ public class TournamentTests
     }
 
     [Fact]
-    public void Job11_EnterNameRegistersATypedNameOnly()
+    public void EnterNameRegistersATypedNameOnly()
     {
         using (World w = new World().Serve().Boot().ToMenu())
         {
@@ -75,7 +75,7 @@ public class TournamentTests
     }
 
     [Fact]
-    public void Job12_DetailsShowPrizesAndEndAndPlayEntersTheMatch()
+    public void DetailsShowPrizesAndEndAndPlayEntersTheMatch()
     {
         End = System.DateTime.UtcNow.AddSeconds(8);
         using (World w = Joined(Sprint))
@@ -100,7 +100,7 @@ public class TournamentTests
     }
 
     [Fact]
-    public void Job13_LeaderboardRowsMarkThePlayerAndCloseClears()
+    public void LeaderboardRowsMarkThePlayerAndCloseClears()
     {
         using (World w = Joined())
         {
@@ -124,7 +124,7 @@ public class TournamentTests
     }
 
     [Fact]
-    public void Job14_AnEndedTournamentsPrizeIsClaimedOnceForCoins()
+    public void AnEndedTournamentsPrizeIsClaimedOnceForCoins()
     {
         End = System.DateTime.UtcNow.AddSeconds(8);
         using (World w = Joined(Sprint))
@@ -153,7 +153,7 @@ public class TournamentTests
     }
 
     [Fact]
-    public void Job15_TheListMergesCachedAndServerTournamentsOnce()
+    public void TheListMergesCachedAndServerTournamentsOnce()
     {
         using (World w = Joined(fireTV: true))
         {
@@ -176,7 +176,7 @@ public class TournamentTests
     }
 
     [Fact]
-    public void Job16_AReturningPlayerIsAuthenticatedAgainAndTheButtonFollowsTheState()
+    public void AReturningPlayerIsAuthenticatedAgainAndTheButtonFollowsTheState()
     {
         using (World w = Joined())
         {
