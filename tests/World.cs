@@ -58,6 +58,7 @@ public sealed class World : IDisposable
         foreach (Type t in new[] { typeof(GlobalVars), typeof(ServerController) })
             t.GetField("created", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         typeof(AudioManager).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        GlobalVars._instance = null;
         Console.SetOut(Log);
         Scenes.Start(new Settings { Server = url, Data = Data, FireTV = fireTV });
         Commands = new Commands(Log);
