@@ -187,7 +187,7 @@ namespace Start
             Btn("ViewLeaderboards", details, detailsUI.OnViewLeaderboardsClicked, () => boards.SetActive(true));
 
             GameObject enterName = Panel("EnterNamePanel", canvas, menu, out close);
-            Crypto.EnterNameUIController nameUI = enterName.AddComponent<Crypto.EnterNameUIController>();
+            EnterNameUIController nameUI = enterName.AddComponent<EnterNameUIController>();
             nameUI.NameField = Add<InputField>("NameField", enterName);
             nameUI.OKbutton = Btn("NameOK", enterName, nameUI.OKPressed);
 
